@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ButtonBuyRiseItemScript : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+    }
+}
