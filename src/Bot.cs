@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// AI creature: turns path-finding direction into local move input and carries a coloured map

@@ -1,4 +1,3 @@
-using LANRIDOR.Missions;
 using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ObvozaLLC.NeedsSystem;
 
 /// <summary>
 /// Breeding ability: once a female ally is near home, it stages a birth, tracks the young until

@@ -1,0 +1,85 @@
+using System;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
+
+/// <summary>
+/// The host's part of the game: loads the saved PlayerPrefs, builds the level (the first argument, flyer, picks the
+/// flying player), runs typed commands from standard input and saves PlayerPrefs at the end. The file is
+/// playerprefs.txt in the current directory, or the one that PLAY_PREFS names.
+/// </summary>
+public static class Program {
+    public static void Main(string[] args) {
+        string prefs = Environment.GetEnvironmentVariable("PLAY_PREFS") ?? "playerprefs.txt";
+        Engine.Reset();
+        Engine.LoadPrefs(prefs);
+        Level level = Level.Build(args.Length > 0 && args[0] == "flyer");
+        string line;
+        while ((line = Console.ReadLine()) != null) {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) continue;
+            if (words[0] == "quit") break;
+            try {
+                Command(level, words);
+            } catch (ArgumentException e) {
+                Console.WriteLine("error: " + e.Message);
+            }
+        }
+        Engine.SavePrefs(prefs);
+    }
+
+    static void Command(Level level, string[] words) {
+        switch (words[0]) {
+            case "axis":
+                if (Array.IndexOf(new[] { "Horizontal", "Vertical", "Height" }, Word(words, 1)) < 0) throw new ArgumentException("unknown axis: " + words[1]);
+                CrossPlatformInputManager.SetAxis(words[1], Number(words, 2));
+                break;
+            case "tap":
+                if (!level.Tap(Word(words, 1))) Console.WriteLine(words[1] + " is not shown or not interactable");
+                break;
+            case "press":
+            case "release":
+                if (!level.Hold(Word(words, 1), words[0] == "press")) Console.WriteLine(words[1] + " is not shown or not interactable");
+                break;
+            case "run":
+                Engine.Run(Number(words, 1));
+                break;
+            case "state":
+                Console.Write(State(level));
+                break;
+            default:
+                throw new ArgumentException("unknown command: " + words[0]);
+        }
+    }
+
+    static string Word(string[] words, int index) {
+        if (words.Length <= index) throw new ArgumentException(words[0] + ": a name is missing");
+        return words[index];
+    }
+
+    static float Number(string[] words, int index) {
+        if (words.Length <= index || !float.TryParse(words[index], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+            throw new ArgumentException(words[0] + ": a number is missing");
+        return value;
+    }
+
+    /// <summary>Position and heading, each stat, money, the info and mission texts, and the buttons shown ([name]: not interactable).</summary>
+    static string State(Level level) {
+        var s = new StringBuilder();
+        Transform t = level.player.transform;
+        s.AppendFormat(CultureInfo.InvariantCulture, "time {0:F2}  position {1}  heading {2:F0}\n", Time.time, t.position, t.eulerAngles.y);
+        foreach (Ability ability in level.player.abilities)
+            if (ability is StatAbility stat) s.AppendFormat(CultureInfo.InvariantCulture, "{0} {1:F1}  ", stat.GetType().Name, stat.Value);
+        s.Append("money ").Append(level.gameManager.moneyText.text).Append('\n');
+        s.Append("info: ").Append(level.gameManager.infoText.text).Append('\n');
+        s.Append("mission: ").Append(level.missionManager.pauseMissionName.text).Append('\n');
+        s.Append("buttons:");
+        foreach (var pair in level.buttons) {
+            Button button = pair.Value;
+            if (button.gameObject.activeInHierarchy) s.Append(button.interactable ? " " + pair.Key : " [" + pair.Key + "]");
+        }
+        return s.Append('\n').ToString();
+    }
+}

@@ -1,0 +1,70 @@
+using UnityEngine;
+
+/// <summary>
+/// Melee attack on living animals of another side inside the trigger; they are its activators, so
+/// the button shows while one is in reach.
+/// </summary>
+public class AttackAbility : ActiveAbility {
+    public PlayerTriggerCollider triggerCollider;
+    public float damage = 10;
+    public StatBar enemyHealthBar;
+
+    float nextAttackTime;
+
+    protected override void Start() {
+        base.Start();
+        triggerCollider.itemCheckers.Add(this);
+    }
+
+    /// <summary>
+    /// Bots call this every tick, so calls within coolDown of the last attack do nothing. Only the
+    /// first living target is hit; a target killed by the hit stops being an activator.
+    /// </summary>
+    public override void Act() {
+        if (Time.time < nextAttackTime) {
+            return;
+        }
+        nextAttackTime = Time.time + coolDown;
+        base.Act();
+        animal.animator.SetTrigger("attack");
+
+        foreach (GameObject target in activators) {
+            // Destroyed targets stay in the list until Update clears them.
+            if (target == null) {
+                continue;
+            }
+            Health health = target.GetComponent<Animal>().GetAbility<Health>();
+            if (health.Value > 0) {
+                bool died = health.ApplyDamage(damage, true);
+                if (playerAbility) {
+                    ShowEnemyHealth(health.Value / health.maxValue);
+                }
+                if (died) {
+                    RemoveActivator(target);
+                }
+                break;
+            }
+        }
+    }
+
+    public void ShowEnemyHealth(float fraction) {
+        enemyHealthBar.gameObject.SetActive(true);
+        enemyHealthBar.FillAmount = fraction;
+    }
+
+    public override bool CheckItem(GameObject item) {
+        Animal other = item.GetComponent<Animal>();
+        if (other != null && other.side != animal.side) {
+            Health health = other.GetAbility<Health>();
+            if (health != null && health.Value > 0) {
+                AddActivator(item);
+                return true;
+            }
+        }
+        return false;
+    }
+
+    public override void UncheckItem(GameObject item) {
+        RemoveActivator(item);
+    }
+}
