@@ -65,7 +65,8 @@ public static class Program {
         return value;
     }
 
-    /// <summary>Position and heading, each stat, money, the info and mission texts, and the buttons shown ([name]: not interactable).</summary>
+    /// <summary>Position and heading, each stat, money, the info and mission texts, the buttons shown ([name]: not interactable),
+    /// the camera, and the map marks with their headings.</summary>
     static string State(Level level) {
         var s = new StringBuilder();
         Transform t = level.player.transform;
@@ -80,6 +81,10 @@ public static class Program {
             Button button = pair.Value;
             if (button.gameObject.activeInHierarchy) s.Append(button.interactable ? " " + pair.Key : " [" + pair.Key + "]");
         }
+        Transform camera = level.follow.transform;
+        s.AppendFormat(CultureInfo.InvariantCulture, "\ncamera {0}  heading {1:F0}\nmarks:", camera.position, camera.eulerAngles.y);
+        foreach (Transform mark in level.gameManager.mapMarksContainer)
+            s.AppendFormat(CultureInfo.InvariantCulture, " {0} {1:F0}", mark.position, mark.eulerAngles.y);
         return s.Append('\n').ToString();
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's physics (Collider, BoxCollider, Rigidbody, Collision, Physics queries): box colliders only,
 // as world-space boxes (center and size scaled with the object, rotation ignored); colliders on one Rigidbody never
-// meet. Each step moves rigidbodies with gravity until they meet a solid box and sends the trigger and collision
-// messages.
+// meet. Each step moves rigidbodies with gravity until they meet a solid box, slows those resting on one by friction,
+// and sends the trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -162,6 +162,11 @@ namespace UnityEngine
                 Vector3 step = Vector3.zero;
                 step[axis] = delta;
                 rb.transform.position += step;
+            }
+            // Resting on a box, it slides against Unity's default friction (0.6).
+            if (v.y == 0 && rb.velocity.y < 0) {
+                float speed = new Vector2(v.x, v.z).magnitude, left = Math.Max(0, speed + 0.6f * gravity.y * dt);
+                if (speed > 0) { v.x *= left / speed; v.z *= left / speed; }
             }
             rb.velocity = v;
         }
