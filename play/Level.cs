@@ -384,6 +384,8 @@ public class Level {
         shop = s.gameObject.AddComponent<ShopController>();
         string[] tabs = { "Skins", "Abilities", "Rise" };
         shop.tabs = new ShopController.Tab[tabs.Length];
+        shop.activeTabSprite = new Sprite { name = "TabOn" };
+        shop.inactiveTabSprite = new Sprite { name = "TabOff" };
         for (int i = 0; i < tabs.Length; i++) {
             int tab = i;
             shop.tabs[i] = new ShopController.Tab { panel = Child(s, tabs[i] + "Panel"), button = Btn(tabs[i], s, () => shop.SelectTab(tab)).GetComponent<Image>() };
@@ -436,7 +438,10 @@ public class Level {
         riseShop.ResetButton = Btn("ResetRise", panel, riseShop.BuyRise).gameObject;
         riseShop.ResetButton.SetActive(false);
         riseShop.ResetPanel = Child(panel, "ResetPanel");
-        Btn("ConfirmReset", riseShop.ResetPanel.transform, riseShop.ResetSide);
+        // Starting over at stage 0 also forgets the pack: the confirm button calls both Restarts too.
+        Button confirm = Btn("ConfirmReset", riseShop.ResetPanel.transform, riseShop.ResetSide);
+        confirm.onClick.AddListener(player.GetComponentInChildren<RiseAbillity>(true).Restart);
+        confirm.onClick.AddListener(player.GetComponentInChildren<MakeChildAbility>(true).Restart);
         riseShop.ResetPanel.SetActive(false);
     }
 

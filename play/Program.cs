@@ -43,6 +43,10 @@ public static class Program {
             case "release":
                 if (!level.Hold(Word(words, 1), words[0] == "press")) Console.WriteLine(words[1] + " is not shown or not interactable");
                 break;
+            case "slide":
+                Slider slider = Word(words, 1) == "Sound" ? level.settings.soundSlider : words[1] == "Music" ? level.settings.musicSlider : throw new ArgumentException("unknown slider: " + words[1]);
+                slider.value = Number(words, 2);
+                break;
             case "run":
                 Engine.Run(Number(words, 1));
                 break;
@@ -65,8 +69,11 @@ public static class Program {
         return value;
     }
 
-    /// <summary>Position and heading, each stat, money, the info and mission texts, the buttons shown ([name]: not interactable),
-    /// the camera, and the map marks with their headings.</summary>
+    /// <summary>
+    /// Position and heading, each stat, money, the info and mission texts, the shown task text and its alpha, the shop's
+    /// shown texts but descriptions (parent.name=text), the buttons shown ([name]: not interactable), the camera, and the
+    /// map marks with their headings.
+    /// </summary>
     static string State(Level level) {
         var s = new StringBuilder();
         Transform t = level.player.transform;
@@ -76,6 +83,11 @@ public static class Program {
         s.Append("money ").Append(level.gameManager.moneyText.text).Append('\n');
         s.Append("info: ").Append(level.gameManager.infoText.text).Append('\n');
         s.Append("mission: ").Append(level.missionManager.pauseMissionName.text).Append('\n');
+        Text task = level.missionManager.missionName;
+        s.AppendFormat(CultureInfo.InvariantCulture, "task: {0} (alpha {1:F2})\nshop:", task.text, task.color.a);
+        foreach (Text text in level.shop.GetComponentsInChildren<Text>())
+            if (text.text != "" && text.name != "Description") s.Append(' ').Append(text.transform.parent.name).Append('.').Append(text.name).Append('=').Append(text.text);
+        s.Append('\n');
         s.Append("buttons:");
         foreach (var pair in level.buttons) {
             Button button = pair.Value;

@@ -95,7 +95,7 @@ public class Health : StatAbility
                     }
                 }
 
-                lastDamage = Time.time;
+                lastDamage = Time.realtimeSinceStartup;
                 // On the last rise tier no damage flash is shown.
                 if (riseAbillity.selected != riseAbillity.riseizable.Length - 1) StartCoroutine(DamageFadeCoroutine());
             }

@@ -88,7 +88,7 @@ public class MissionManager : MonoBehaviour {
 
     public void Reset() {
         if (missionMode) {
-            for (int i = 1; i < Mission.Instance.tasks.Count; i++) {
+            for (int i = 0; i < Mission.Instance.tasks.Count; i++) {
                 Mission.Instance.tasks[i].ResetProgress();
             }
             Mission.Instance.currentTask = 0;

@@ -117,12 +117,12 @@ public class SkinsShop : MonoBehaviour
             LANRIDORFlurry.Instance.pSetEventKeyVal("Buy Item", "Skin " + skinsItems[index].name);
         }
 
-        // Clears every label, then marks the clicked card.
+        // Clears every label, then marks the selected card.
         foreach (var c in skinsItems)
         {
             c.stateText.text = "Select";
         }
 
-        skinsItems[index].stateText.text = "Selected";
+        skinsItems[selectedSkin].stateText.text = "Selected";
     }
 }
