@@ -43,7 +43,8 @@ public class Level {
     GameObject meat, honey, mapMark, she, cub, bear, lynx;
     CustomizeAbillity look;
 
-    public static Level Build(bool flyer) {
+    /// <summary>move, if given, is the type of one of the code's other movement designs for the player.</summary>
+    public static Level Build(bool flyer, Type move = null) {
         Application.loadedLevel = 1;
         var level = new Level();
         level.canvas = new GameObject("Canvas");
@@ -52,7 +53,7 @@ public class Level {
         level.prefabs = new GameObject("Prefabs").transform;
         level.prefabs.gameObject.SetActive(false);
         level.BuildPrefabs(flyer);
-        level.BuildPlayer(flyer);
+        level.BuildPlayer(flyer, move);
         level.BuildWorld(flyer);
         level.BuildManagers();
         level.BuildShop(flyer);
@@ -119,7 +120,7 @@ public class Level {
         return item;
     }
 
-    void BuildPlayer(bool flyer) {
+    void BuildPlayer(bool flyer, Type move) {
         player = Beast<Player>("Wolf", null, Vector3.zero, new Vector3(1, 1, 2), Animal.Side.Ally, "Player");
         Transform p = player.transform, model = p.GetChild(0);
         Transform mouth = Child(model, "Mouth", new Vector3(0, 0.5f, 1.1f)).transform;
@@ -132,24 +133,25 @@ public class Level {
 
         MoveAbility walk;
         MoveAbility[] moves;
-        if (flyer) {
+        if (move != null) {
+            walk = OtherMove(move, model);
+            moves = new[] { walk };
+        } else if (flyer) {
             var wall = Ab<WallMoveAbility>(player);
             wall.raycastMask = wall.raycastLandingMask = Ground;
-            wall.buttonFall = Btn("Fall", hud, wall.FallOff).gameObject;
-            wall.buttonFall.SetActive(false);
+            wall.buttonFall = FallButton(wall.FallOff);
             var fly = Ab<FlyMoveAbility1>(player);
             fly.moveSpeed = 6;
-            Set(fly, "perLevelFlySpeedMultipliers", new[] { 1f, 1.25f, 1.5f, 1.75f });
+            Set(fly, "perLevelFlySpeedMultipliers", FlySpeeds);
             Set(fly, "MaxHeight", 30f);
             Set(fly, "enduranceDecreaseInFlight", 20f);
             Set(fly, "modelForRotating", model);
             Set(fly, "flySoundSource", Child(p, "FlySound").AddComponent<AudioSource>());
-            Btn("Forward", hud, null);
-            held["Forward"] = down => { if (down) fly.MoveForward(); else fly.StopMoveForward(); };
+            ForwardButton(fly.MoveForward, fly.StopMoveForward);
             var toggle = Ab<FlyLandToggle>(player);
             toggle.disableAbilityItself = false;
             toggle.raycastLandingMask = Ground;
-            toggle.flyButtonIcon = Child(AbilityBtn("Fly", toggle).transform, "Icon").AddComponent<Image>().rectTransform;
+            toggle.flyButtonIcon = FlyButton(toggle);
             walk = wall;
             moves = new MoveAbility[] { wall, fly };
         } else {
@@ -249,6 +251,50 @@ public class Level {
         }
     }
 
+    static float[] FlySpeeds => new[] { 1f, 1.25f, 1.5f, 1.75f };
+
+    /// <summary>
+    /// The code's other movement designs, one to a player. The two that end a fall in OnCollisionStay sit on the
+    /// player's own object: Unity sends collisions only to the objects of the collider and of its rigidbody.
+    /// </summary>
+    MoveAbility OtherMove(Type move, Transform model) {
+        if (move == typeof(FlyMoveAbility)) return Ab<FlyMoveAbility>(player);
+        if (move == typeof(WallMoveAbility1)) {
+            var climb = player.gameObject.AddComponent<WallMoveAbility1>();
+            climb.raycastMask = Ground;
+            climb.buttonFall = FallButton(climb.FallOff);
+            return climb;
+        }
+        var both = player.gameObject.AddComponent<FlyAndMoveWallAbility>();
+        both.raycastLandingMask = Ground;
+        both.buttonFall = FallButton(both.FallOff);
+        both.perLevelFlySpeedMultipliers = FlySpeeds;
+        both.MaxHeight = 30;
+        both.modelForRotating = model;
+        Set(both, "flySoundSource", Child(player.transform, "FlySound").AddComponent<AudioSource>());
+        ForwardButton(both.MoveForward, both.StopMoveForward);
+        var fly = Ab<FlyAbility>(player);
+        // As FlyLandToggle's: its Update, which enables the button again, must go on while it is disabled.
+        fly.disableAbilityItself = false;
+        fly.flyButtonIcon = FlyButton(fly);
+        return both;
+    }
+
+    GameObject FallButton(UnityEngine.Events.UnityAction fallOff) {
+        GameObject button = Btn("Fall", hud, fallOff).gameObject;
+        button.SetActive(false);
+        return button;
+    }
+
+    void ForwardButton(Action press, Action release) {
+        Btn("Forward", hud, null);
+        held["Forward"] = down => { if (down) press(); else release(); };
+    }
+
+    RectTransform FlyButton(ActiveAbility ability) {
+        return Child(AbilityBtn("Fly", ability).transform, "Icon").AddComponent<Image>().rectTransform;
+    }
+
     T Stat<T>(string bar) where T : StatAbility, new() {
         T stat = Ab<T>(player);
         stat.statBar = Meter(bar, hud);
@@ -293,7 +339,8 @@ public class Level {
         home = Block("Den", new Vector3(0, 0, -12), new Vector3(4, 2, 4), 0);
         home.tag = "Home";
         home.GetComponent<BoxCollider>().isTrigger = true;
-        rock = Block("Rock", new Vector3(12, 0, 0), new Vector3(2, 10, 10), GroundLayer);
+        // Its foot is sunk into the ground, so a ray at ground level meets its face.
+        rock = Block("Rock", new Vector3(12, -1, 0), new Vector3(2, 11, 10), GroundLayer);
 
         GameObject camera = Root("Main Camera");
         camera.tag = "MainCamera";

@@ -94,12 +94,12 @@ public class FlyHuntAttackAbility : ActiveAbility {
     public override void UncheckItem(GameObject item) {
         Animal animal = item.GetComponent<Animal>();
         if (animal != null) {
+            RemoveActivator(animal);
+            ShineAbility shineAbillity = animal.GetAbility<ShineAbility>();
+            if (shineAbillity != null) {
+                shineAbillity.ShineOff();
+            }
             if (animal == targetedFly) {
-                RemoveActivator(animal);
-                ShineAbility shineAbillity = animal.GetAbility<ShineAbility>();
-                if (shineAbillity != null) {
-                    shineAbillity.ShineOff();
-                }
                 targetedFly = null;
                 // Falls back to the first other prey still in range; targetedFly stays null when
                 // none is left.

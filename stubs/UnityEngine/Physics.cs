@@ -150,8 +150,14 @@ namespace UnityEngine
                 if (delta == 0) continue;
                 Vector3 min = body.Min, max = body.Max;
                 foreach (BoxCollider other in boxes) {
-                    if (other.isTrigger || other.attachedRigidbody == rb || Overlap(body, other, -Contact)) continue;
+                    if (other.isTrigger || other.attachedRigidbody == rb) continue;
                     Vector3 omin = other.Min, omax = other.Max;
+                    if (Overlap(body, other, -Contact)) {
+                        // A body sunk into a box (a turned one can be) is held on the side it is least deep in, as
+                        // Unity pushes it out that way.
+                        if (Shallowest(min, max, omin, omax) == axis && delta * (omin[axis] + omax[axis] - min[axis] - max[axis]) > 0) { delta = 0; v[axis] = 0; }
+                        continue;
+                    }
                     bool across = true;
                     for (int i = 0; i < 3; i++)
                         if (i != axis && (min[i] >= omax[i] || omin[i] >= max[i])) across = false;
@@ -169,6 +175,14 @@ namespace UnityEngine
                 if (speed > 0) { v.x *= left / speed; v.z *= left / speed; }
             }
             rb.velocity = v;
+        }
+
+        static int Shallowest(Vector3 min, Vector3 max, Vector3 omin, Vector3 omax) {
+            float Depth(int i) => Math.Min(max[i] - omin[i], omax[i] - min[i]);
+            int least = 0;
+            for (int i = 1; i < 3; i++)
+                if (Depth(i) < Depth(least)) least = i;
+            return least;
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask,
