@@ -53,6 +53,9 @@ public static class Program {
             case "state":
                 Console.Write(State(level));
                 break;
+            case "animals":
+                Console.Write(Animals(level));
+                break;
             default:
                 throw new ArgumentException("unknown command: " + words[0]);
         }
@@ -98,5 +101,20 @@ public static class Program {
         foreach (Transform mark in level.gameManager.mapMarksContainer)
             s.AppendFormat(CultureInfo.InvariantCulture, " {0} {1:F0}", mark.position, mark.eulerAngles.y);
         return s.Append('\n').ToString();
+    }
+
+    /// <summary>The enemy health bar, damage fader and lose panel, then each animal: position, health, layer, dead, chasing, map mark.</summary>
+    static string Animals(Level level) {
+        var s = new StringBuilder();
+        StatBar bar = level.player.GetAbility<AttackAbility>().enemyHealthBar;
+        s.AppendFormat(CultureInfo.InvariantCulture, "enemy bar {0}  fader {1:F2}  lose panel {2}\n", bar.gameObject.activeSelf ? bar.FillAmount.ToString("F2", CultureInfo.InvariantCulture) : "hidden",
+                level.ui.damageFader.color.a, level.gameManager.losePanel.activeSelf ? "shown" : "hidden");
+        foreach (Animal animal in UnityEngine.Object.FindObjectsOfType<Animal>()) {
+            AgressiveAbility chase = animal.GetAbility<AgressiveAbility>();
+            s.AppendFormat(CultureInfo.InvariantCulture, "{0} {1} health {2:F1} layer {3}{4}{5}{6}\n", animal.name, animal.transform.position, animal.GetAbility<Health>().Value,
+                    animal.gameObject.layer, animal.animator.GetBool("dead") ? " dead" : "", chase != null && chase.activated ? " chasing" : "",
+                    animal.mapMark == null ? "" : " mark " + (animal.mapMark.activeSelf ? animal.mapMark.GetComponentInChildren<Renderer>().material.color.ToString() : "off"));
+        }
+        return s.ToString();
     }
 }

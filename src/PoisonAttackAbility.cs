@@ -63,9 +63,7 @@ public class PoisonAttackAbility : ActiveAbility
             {
                 if (enemy == null)
                 {
-                    // A destroyed object in the list ends the whole attack, so the enemies after
-                    // it are not poisoned.
-                    return;
+                    continue;
                 }
                 Animal animalAbility = enemy.GetComponent<Animal>();
 

@@ -41,9 +41,8 @@ public class SuperAttackAbility : ActiveAbility
 
             foreach (var animalGO in triggerCollider.collidedObjects)
             {
-                // The first destroyed entry ends the whole loop, so later targets are not hit.
                 if (animalGO == null)
-                    return;
+                    continue;
 
                 var animal = animalGO.GetComponent<Animal>();
                 if (animal != null && animal.side != this.animal.side)
