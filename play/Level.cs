@@ -385,7 +385,9 @@ public class Level {
         gamePrefabs = Root("GamePrefabs").AddComponent<GamePrefabs>();
         gamePrefabs.items = new[] {
             Items("Food", "food", meat, new Vector3(0, 0, 4), new Vector3(-4, 0, -6)),
-            Items("SpecialFood", "specialFood", honey, new Vector3(4, 0, -6))
+            Items("SpecialFood", "specialFood", honey, new Vector3(4, 0, -6)),
+            // Carried to the young at the den: with the meat and the deer, enough for the four feedings.
+            Items("DenFood", "food", meat, new Vector3(-4, 0, -14))
         };
         gamePrefabs.allys = new[] { she };
         gamePrefabs.bosses = new[] { bear };

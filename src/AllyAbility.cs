@@ -64,12 +64,11 @@ public class AllyAbility : PassiveAbility
 
 		if (enemies.Count > 0)
 		{
-			foreach (var enemy in enemies)
+			foreach (var enemy in enemies.ToArray())
 			{
-				// The list is changed during this loop when an enemy has died.
 				if (enemy.GetAbility<Health>().Value <= 0)
 				{
-					UncheckItem(enemy.gameObject);
+					UncheckItem(enemy.animal.gameObject);
 				}
 			}
 
@@ -161,17 +160,16 @@ public class AllyAbility : PassiveAbility
 
 	public virtual void SetAlly(Animal animal)
 	{
-		// Does nothing in the menu. The argument is assumed to be a Bot, and BotManager.Instance
-		// must exist.
+		// Does nothing in the menu. BotManager.Instance must exist.
 		if (!inMenu)
 		{
             // Taking it out of the bot list removes it from bot management.
-            BotManager.Instance.bots.Remove((animal as Bot));
+            BotManager.Instance.bots.Remove((this.animal as Bot));
 
             peacefulAbility.AddDeactivator(this);
 			isAlly = true;
 			ally = animal;
-			animal.side = Animal.Side.Ally;
+			this.animal.side = Animal.Side.Ally;
 
             pathFindAbility.target = ally.transform;
 			triggerCollider.itemCheckers.Add(this);

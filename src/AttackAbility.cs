@@ -33,8 +33,10 @@ public class AttackAbility : ActiveAbility {
             if (target == null) {
                 continue;
             }
-            Health health = target.GetComponent<Animal>().GetAbility<Health>();
-            if (health.Value > 0) {
+            Animal other = target.GetComponent<Animal>();
+            Health health = other.GetAbility<Health>();
+            // Sides are checked again here: an animal that came into reach before joining this side is not hit.
+            if (other.side != animal.side && health.Value > 0) {
                 bool died = health.ApplyDamage(damage, true);
                 if (playerAbility) {
                     ShowEnemyHealth(health.Value / health.maxValue);

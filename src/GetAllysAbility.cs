@@ -132,7 +132,7 @@ public class GetAllysAbility : ActiveAbility {
             // After one candidate leaves, another non-allied activator still in range becomes the
             // target.
             foreach (var activator in activators) {
-                var allyAbility = activator as AllyAbility;
+                var allyAbility = ((GameObject)activator).GetComponent<Animal>().GetAbility<AllyAbility>();
                 if (allyAbility != null && !allyAbility.isAlly) {
                     ally = allyAbility;
                     break;

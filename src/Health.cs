@@ -207,7 +207,7 @@ public class Health : StatAbility
                 {
                     // If the player's current ally dies during mission task 2 or 3, the mission is
                     // reset and restarted.
-                    if (animal == Player.Instance.GetAbility<GetAllysAbility>().ally)
+                    if (allyAbility == Player.Instance.GetAbility<GetAllysAbility>().ally)
                     {
                         if (MissionManager.Instance.missionMode)
                         {
