@@ -14,7 +14,7 @@ public static class Engine
     internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
     static readonly List<UnityEngine.Object> destroyQueue = new List<UnityEngine.Object>();
     static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
-    static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+    static readonly Dictionary<(Type, string), (MethodInfo, bool)> messages = new Dictionary<(Type, string), (MethodInfo, bool)>();
     internal static int frame;
     static float fixedTime;
 
@@ -115,15 +115,17 @@ public static class Engine
     internal static void Send(Component c, string message, object arg = null) {
         if (!(c is MonoBehaviour) || c.destroyed) return;
         Type type = c.GetType();
-        if (!messages.TryGetValue((type, message), out MethodInfo m)) {
+        if (!messages.TryGetValue((type, message), out var found)) {
+            MethodInfo m = null;
             for (Type t = type; m == null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (MethodInfo mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (mi.Name == message && mi.GetParameters().Length <= 1) { m = mi; break; }
-            messages[(type, message)] = m;
+            messages[(type, message)] = found = (m, m != null && m.GetParameters().Length == 1);
         }
-        if (m == null) return;
+        (MethodInfo method, bool takesArg) = found;
+        if (method == null) return;
         try {
-            m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null);
+            method.Invoke(c, takesArg ? new[] { arg } : null);
         } catch (TargetInvocationException e) {
             Debug.LogException(e.InnerException);
         }

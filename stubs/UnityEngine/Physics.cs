@@ -91,8 +91,9 @@ namespace UnityEngine
             return boxes;
         }
 
-        static bool Overlap(BoxCollider a, BoxCollider b, float margin) {
-            Vector3 amin = a.Min, amax = a.Max, bmin = b.Min, bmax = b.Max;
+        static bool Overlap(BoxCollider a, BoxCollider b, float margin) => Overlap(a.Min, a.Max, b.Min, b.Max, margin);
+
+        static bool Overlap(Vector3 amin, Vector3 amax, Vector3 bmin, Vector3 bmax, float margin) {
             for (int i = 0; i < 3; i++)
                 if (amin[i] >= bmax[i] + margin || bmin[i] >= amax[i] + margin) return false;
             return true;
@@ -104,15 +105,24 @@ namespace UnityEngine
                 Rigidbody rb = box.attachedRigidbody;
                 if (rb != null && box.gameObject == rb.gameObject && !box.isTrigger) Move(rb, box, boxes, dt);
             }
+            // Each box's world bounds and body, once for the step's contacts.
+            int n = boxes.Count;
+            var min = new Vector3[n];
+            var max = new Vector3[n];
+            var body = new Rigidbody[n];
+            for (int i = 0; i < n; i++) {
+                min[i] = boxes[i].Min;
+                max[i] = boxes[i].Max;
+                body[i] = boxes[i].attachedRigidbody;
+            }
             var now = new HashSet<(BoxCollider, BoxCollider)>();
-            for (int i = 0; i < boxes.Count; i++)
-                for (int j = i + 1; j < boxes.Count; j++) {
+            for (int i = 0; i < n; i++)
+                for (int j = i + 1; j < n; j++) {
                     BoxCollider a = boxes[i], b = boxes[j];
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (ReferenceEquals(ra, rb)) continue;
+                    if (ReferenceEquals(body[i], body[j])) continue;
                     if (a.isTrigger || b.isTrigger) {
-                        if (Overlap(a, b, -Contact)) now.Add((a, b));
-                    } else if (Overlap(a, b, Contact)) {
+                        if (Overlap(min[i], max[i], min[j], max[j], -Contact)) now.Add((a, b));
+                    } else if (Overlap(min[i], max[i], min[j], max[j], Contact)) {
                         Tell(a, "OnCollisionStay", new Collision { collider = b });
                         Tell(b, "OnCollisionStay", new Collision { collider = a });
                     }
