@@ -662,7 +662,7 @@ public class Level {
     }
 
     /// <summary>Sets a private serialized field, as the inspector does.</summary>
-    static void Set(object target, string field, object value) {
+    public static void Set(object target, string field, object value) {
         for (Type t = target.GetType(); t != null; t = t.BaseType) {
             FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
             if (f != null) {

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
@@ -202,7 +201,7 @@ public class AlliesTests {
     public void StarvingYoungAllDieAndTheMissionStartsOver() {
         Level level = Launch(1);
         ChildAbility cub = level.gamePrefabs.childBot.GetComponentInChildren<ChildAbility>(true);
-        typeof(ChildAbility).GetField("starvingTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cub, 2f);
+        Level.Set(cub, "starvingTime", 2f);
         Mission.Instance.currentTask = 4;
         ChildAbility[] young = Birth(level);
         Engine.Run(2);

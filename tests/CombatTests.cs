@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
@@ -220,7 +219,7 @@ public class CombatTests {
     /// <summary>The flyer, with the pursuer's rest count of 15 s shortened to one second.</summary>
     static Level Flyer() {
         Level level = Begin(true);
-        typeof(EnemySummonerAbility).GetField("timeForSummon", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Of<EnemySummonerAbility>(level), 1f);
+        Level.Set(Of<EnemySummonerAbility>(level), "timeForSummon", 1f);
         return level;
     }
 

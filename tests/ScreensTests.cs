@@ -1,16 +1,11 @@
 using System;
 using System.IO;
-using System.Reflection;
 using LANRIDOR;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class ScreensTests {
-    static void Set(object target, string field, object value) {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-    }
-
     /// <summary>The cloud sheet screen with one book, "wolves", in a temporary cloud folder.</summary>
     static TestAds CloudScreen(string bookId, out GameObject loading, out Text chars) {
         string dir = Path.Combine(Path.GetTempPath(), "cloud12");
@@ -22,9 +17,9 @@ public class ScreensTests {
         loading = new GameObject("Loading");
         chars = new GameObject("Chars").AddComponent<Text>();
         TestAds ads = screen.AddComponent<TestAds>();
-        Set(ads, "loadingPanel", loading);
-        Set(ads, "charText", chars);
-        Set(ads, "bookId", bookId);
+        Level.Set(ads, "loadingPanel", loading);
+        Level.Set(ads, "charText", chars);
+        Level.Set(ads, "bookId", bookId);
         screen.SetActive(true);
         Engine.Step(0.02f);
         return ads;
