@@ -17,8 +17,21 @@ public class AttackAbility : ActiveAbility {
     }
 
     /// <summary>
+    /// A target that died, by this attack or by any other means (the super attack, poison, an ally, water), stops
+    /// being an activator.
+    /// </summary>
+    protected override void Update() {
+        base.Update();
+        foreach (Object target in activators.ToArray()) {
+            if (target != null && ((GameObject)target).GetComponent<Animal>().GetAbility<Health>().Value <= 0) {
+                RemoveActivator(target);
+            }
+        }
+    }
+
+    /// <summary>
     /// Bots call this every tick, so calls within coolDown of the last attack do nothing. Only the
-    /// first living target is hit; a target killed by the hit stops being an activator.
+    /// first living target is hit.
     /// </summary>
     public override void Act() {
         if (Time.time < nextAttackTime) {
@@ -37,12 +50,9 @@ public class AttackAbility : ActiveAbility {
             Health health = other.GetAbility<Health>();
             // Sides are checked again here: an animal that came into reach before joining this side is not hit.
             if (other.side != animal.side && health.Value > 0) {
-                bool died = health.ApplyDamage(damage, true);
+                health.ApplyDamage(damage, true);
                 if (playerAbility) {
                     ShowEnemyHealth(health.Value / health.maxValue);
-                }
-                if (died) {
-                    RemoveActivator(target);
                 }
                 break;
             }

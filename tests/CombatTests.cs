@@ -46,6 +46,10 @@ public class CombatTests {
 
         Assert.Equal(5, deer.Value);
         Assert.Equal(75, Of<Endurance>(level).Value);
+        // A kill by the super attack leaves nothing to attack.
+        level.Tap("SuperAttack");
+        Engine.Run(0.04f);
+        Assert.False(level.Tap("Attack") || level.Tap("SuperAttack") || level.Tap("Poison"));
     }
 
     [Fact]
