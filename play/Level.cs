@@ -139,6 +139,7 @@ public class Level {
         } else if (flyer) {
             var wall = Ab<WallMoveAbility>(player);
             wall.raycastMask = wall.raycastLandingMask = Ground;
+            wall.raycastLength = ClimbRay;
             wall.buttonFall = FallButton(wall.FallOff);
             var fly = Ab<FlyMoveAbility1>(player);
             fly.moveSpeed = 6;
@@ -251,6 +252,9 @@ public class Level {
         }
     }
 
+    /// <summary>A climber's rays: below 1, so that past an edge it looks around the corner and goes over the top.</summary>
+    const float ClimbRay = 0.5f;
+
     static float[] FlySpeeds => new[] { 1f, 1.25f, 1.5f, 1.75f };
 
     /// <summary>
@@ -262,11 +266,13 @@ public class Level {
         if (move == typeof(WallMoveAbility1)) {
             var climb = player.gameObject.AddComponent<WallMoveAbility1>();
             climb.raycastMask = Ground;
+            climb.raycastLength = ClimbRay;
             climb.buttonFall = FallButton(climb.FallOff);
             return climb;
         }
         var both = player.gameObject.AddComponent<FlyAndMoveWallAbility>();
         both.raycastLandingMask = Ground;
+        both.raycastLength = ClimbRay;
         both.buttonFall = FallButton(both.FallOff);
         both.perLevelFlySpeedMultipliers = FlySpeeds;
         both.MaxHeight = 30;

@@ -132,6 +132,31 @@ public class FlightTests {
     }
 
     [Fact]
+    public void WallMoveGoesOverTheTopOfTheRockAndWalksOnIt() {
+        Level level = Build(true);
+        Transform t = Climb(level);
+        Axis("Vertical", 1);
+        Engine.Run(4.5f);
+        Axis("Vertical", 0);
+        Engine.Run(1);
+        Assert.Equal(10, t.position.y, 0.05);
+        Assert.InRange(t.position.x, 11, 13);
+        Assert.False(level.buttons["Fall"].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void BackingOffTheRocksFootAfterAFallWalksOnTheGround() {
+        Level level = Build(true);
+        Transform t = Climb(level);
+        level.Tap("Fall");
+        Engine.Run(1);
+        Axis("Vertical", -1);
+        Engine.Run(4);
+        Assert.Equal(0, t.position.y, 0.05);
+        Assert.True(t.position.x < 10);
+    }
+
+    [Fact]
     public void OtherFlyerTakesOffAndLandsThroughFlyAbility() {
         Level level = Airborne(typeof(FlyAndMoveWallAbility));
         Transform t = level.player.transform;

@@ -134,6 +134,16 @@ public class MovementTests {
     }
 
     [Fact]
+    public void TheRockStopsTheWolfAtItsFace() {
+        Level level = Begin();
+        level.player.transform.rotation = Quaternion.Euler(0, 90, 0);
+        CrossPlatformInputManager.SetAxis("Vertical", 1);
+        Engine.Run(7);
+        Assert.Equal(10.5f, level.player.transform.position.x, 0.05);
+        Assert.Equal(0, level.player.transform.position.y, 0.01);
+    }
+
+    [Fact]
     public void HoldingSprintSpeedsUpAndDrainsEndurance() {
         Level level = Begin();
         var sprint = level.player.GetAbility<SprintAbility>();

@@ -1,7 +1,8 @@
 // Stand-in for Unity's physics (Collider, BoxCollider, Rigidbody, Collision, Physics queries): box colliders only,
 // as world-space boxes (center and size scaled with the object, rotation ignored); colliders on one Rigidbody never
-// meet. Each step moves rigidbodies with gravity until they meet a solid box, slows those resting on one by friction,
-// and sends the trigger and collision messages.
+// meet. Each step pushes rigidbodies out of the solid boxes without a body that they were moved into, moves them with
+// gravity until they meet a solid box, slows those resting on one by friction, and sends the trigger and collision
+// messages.
 using System;
 using System.Collections.Generic;
 
@@ -152,6 +153,16 @@ namespace UnityEngine
         // Moves the body axis by axis; a solid box that it comes into stops it on that axis.
         static void Move(Rigidbody rb, BoxCollider body, List<BoxCollider> boxes, float dt) {
             if (rb.isKinematic || !rb.gameObject.activeInHierarchy) return;
+            // A body moved into a solid box that has no body of its own (by its transform) is pushed out of it on the
+            // axis it is least deep in, as Unity's physics does.
+            foreach (BoxCollider other in boxes) {
+                if (other.isTrigger || other.attachedRigidbody != null || !Overlap(body, other, -Contact)) continue;
+                Vector3 min = body.Min, max = body.Max, omin = other.Min, omax = other.Max, push = Vector3.zero;
+                int axis = Shallowest(min, max, omin, omax);
+                if (((int)rb.constraints & (2 << axis)) != 0) continue;
+                push[axis] = max[axis] - omin[axis] < omax[axis] - min[axis] ? omin[axis] - max[axis] : omax[axis] - min[axis];
+                rb.transform.position += push;
+            }
             if (rb.useGravity) rb.velocity += gravity * dt;
             Vector3 v = rb.velocity;
             for (int axis = 0; axis < 3; axis++) {
