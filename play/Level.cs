@@ -262,7 +262,12 @@ public class Level {
     /// player's own object: Unity sends collisions only to the objects of the collider and of its rigidbody.
     /// </summary>
     MoveAbility OtherMove(Type move, Transform model) {
-        if (move == typeof(FlyMoveAbility)) return Ab<FlyMoveAbility>(player);
+        if (move == typeof(FlyMoveAbility)) {
+            var free = Ab<FlyMoveAbility>(player);
+            // The scene's button for its flight mode: each tap switches it on or off.
+            Btn("Fly", hud, () => free.SetFlyMode(!free.isFlying));
+            return free;
+        }
         if (move == typeof(WallMoveAbility1)) {
             var climb = player.gameObject.AddComponent<WallMoveAbility1>();
             climb.raycastMask = Ground;

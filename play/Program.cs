@@ -7,15 +7,18 @@ using UnityStandardAssets.CrossPlatformInput;
 
 /// <summary>
 /// The host's part of the game: loads the saved PlayerPrefs, builds the level (the first argument, flyer, picks the
-/// flying player), runs typed commands from standard input and saves PlayerPrefs at the end. The file is
-/// playerprefs.txt in the current directory, or the one that PLAY_PREFS names.
+/// flying player; the class name of one of the code's other movement designs builds the player with it), runs typed
+/// commands from standard input and saves PlayerPrefs at the end. The file is playerprefs.txt in the current
+/// directory, or the one that PLAY_PREFS names.
 /// </summary>
 public static class Program {
     public static void Main(string[] args) {
         string prefs = Environment.GetEnvironmentVariable("PLAY_PREFS") ?? "playerprefs.txt";
         Engine.Reset();
         Engine.LoadPrefs(prefs);
-        Level level = Level.Build(args.Length > 0 && args[0] == "flyer");
+        string design = args.Length > 0 ? args[0] : "";
+        Type[] others = { typeof(FlyAndMoveWallAbility), typeof(FlyMoveAbility), typeof(WallMoveAbility1) };
+        Level level = Level.Build(design == "flyer", Array.Find(others, type => type.Name == design));
         string line;
         while ((line = Console.ReadLine()) != null) {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);

@@ -195,7 +195,7 @@ public class FlightTests {
     public void SimpleFlightModeMovesFreelyAndWalksWhenOff() {
         Level level = Build(false, typeof(FlyMoveAbility));
         Transform t = level.player.transform;
-        level.player.GetAbility<FlyMoveAbility>().SetFlyMode(true);
+        Assert.True(level.Tap("Fly"));
         Axis("Horizontal", 1);
         Axis("Vertical", 1);
         Engine.Run(0.5f);
@@ -203,7 +203,7 @@ public class FlightTests {
         Assert.Equal(0.71f, t.position.y, 2);
         Assert.Equal(0, t.position.z, 2);
         Assert.Equal(0, t.eulerAngles.y, 1);
-        level.player.GetAbility<FlyMoveAbility>().SetFlyMode(false);
+        level.Tap("Fly");
         Engine.Run(1);
         Assert.Equal(0, t.position.y, 1);
         Assert.Equal(64, t.eulerAngles.y, 0);
