@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A one-time purchase. On load, unbought entries get the shop as a deactivator.
+/// A one-time purchase. On load, unbought entries get the shop as a deactivator and bought ones lose it.
 /// </summary>
 [System.Serializable]
 public class BuyableAbility
@@ -105,6 +105,8 @@ public class AbilitiesShop : MonoBehaviour
             ability.bought = PlayerPrefs.GetInt(AbilityName(ability.ability, selectedSkin) + "_bought") != 0;
             if (ability.bought == false)
                 ability.ability.AddDeactivator(this);
+            else
+                ability.ability.RemoveDeactivator(this);
         }
     }
 

@@ -87,6 +87,7 @@ public class AgressiveAbility : PassiveAbility
 				// Targeting itself parks the path finder.
 				pathFinder.target = animal.transform;
 				triggerCollider.itemCheckers.Remove(this);
+				otherAnimals.Clear();
 			}
 		}
 

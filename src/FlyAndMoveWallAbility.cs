@@ -121,8 +121,7 @@ public class FlyAndMoveWallAbility : MoveAbility
                 endurance.Value -= enduranceDecrease * refreshTime;
             }
         }
-        // With no Endurance this line throws, even though the lines above guard against null.
-        if (endurance.Value < enduranceMinLevel && isFlying) {
+        if (endurance != null && endurance.Value < enduranceMinLevel && isFlying) {
             FlyOff ();
         }
 
@@ -191,7 +190,7 @@ public class FlyAndMoveWallAbility : MoveAbility
             if (!flySoundSource.isPlaying) {
                 flySoundSource.Play();
             }
-            if (isFlying && isMovingForward) {
+            if (isFlying && isMovingForward && endurance != null) {
                 endurance.Value -= enduranceDecreaseInFlight * refreshTime;
             }
         } else {

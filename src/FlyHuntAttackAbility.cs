@@ -44,7 +44,7 @@ public class FlyHuntAttackAbility : ActiveAbility {
                     attackAbility.ShowEnemyHealth(health.Value / health.maxValue);
                 }
                 // Removed from the activators but targetedFly is kept, so MoveToFly can still grab
-                // it.
+                // it before it lets it go.
                 RemoveActivator(targetedFly);
             }
         }
@@ -68,6 +68,7 @@ public class FlyHuntAttackAbility : ActiveAbility {
         yield return new WaitForSeconds(0.3f);
         if (targetedFly != null) {
             grabAbility.GrabByForce(targetedFly.gameObject);
+            UncheckItem(targetedFly.gameObject);
         }
         isFlyingToTarget = false;
     }

@@ -40,9 +40,7 @@ public class FlyMoveAbility1 : MoveAbility {
         if (!flySoundSource.isPlaying)
             flySoundSource.Play();
         moveDirection = new Vector3(CrossPlatformInputManager.GetAxis("Horizontal"), CrossPlatformInputManager.GetAxis("Vertical"), CrossPlatformInputManager.GetAxis("Height"));
-        // && binds tighter than ||, so forward thrust drains endurance even when the endurance
-        // null check is skipped.
-        if (endurance != null && moveDirection.magnitude > 0 || forwardSpeed > 0.1f) {
+        if (endurance != null && (moveDirection.magnitude > 0 || forwardSpeed > 0.1f)) {
             endurance.Value -= enduranceDecreaseInFlight * refreshTime;
         }
     }

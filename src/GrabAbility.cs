@@ -108,9 +108,9 @@ public class GrabAbility : ActiveAbility {
         base.Update();
         if (foodInMouth == null) {
             attackAbility.RemoveDeactivator(this);
-        } else if (makeChildAbility != null && childs.Count > 0) {
+        } else if (playerAbility && makeChildAbility != null && childs.Count > 0) {
                 buttonImage.sprite = feedSprite;
-            } else {
+            } else if (playerAbility) {
                 buttonImage.sprite = releaseSprite;
         }
     }
@@ -137,7 +137,7 @@ public class GrabAbility : ActiveAbility {
             if (animal != null) {
                 var childAbility = animal.GetAbility<ChildAbility>();
                 // Only active children are tracked as feeding targets.
-                if (childAbility != null && childs != null && childAbility.gameObject.activeSelf) {
+                if (childAbility != null && childs != null && childAbility.gameObject.activeSelf && !childs.Contains(childAbility)) {
                     childs.Add(childAbility);
                 }
             }

@@ -97,7 +97,7 @@ public class Health : StatAbility
 
                 lastDamage = Time.realtimeSinceStartup;
                 // On the last rise tier no damage flash is shown.
-                if (riseAbillity.selected != riseAbillity.riseizable.Length - 1) StartCoroutine(DamageFadeCoroutine());
+                if (riseAbillity == null || riseAbillity.selected != riseAbillity.riseizable.Length - 1) StartCoroutine(DamageFadeCoroutine());
             }
 
             // Death is checked before the hit sound, so a killing blow plays no attacked sound.

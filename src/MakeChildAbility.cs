@@ -110,7 +110,7 @@ public class MakeChildAbility : ActiveAbility
         // The first activator is taken as the home object, which CheckItem adds when a "Home" item
         // is touched.
         home = (activators[0] as GameObject).transform;
-        AllyAbility female = getAllysAbility.allies.RandomItem();
+        AllyAbility female = getAllysAbility.allies.FindAll(ally => ally.gameObject.activeSelf && ally.GetAbility<ChildAbility>() == null).RandomItem();
 
 
 
@@ -576,12 +576,14 @@ public class MakeChildAbility : ActiveAbility
             }
             else
             {
+                childsCount--;
                 child.animal.GetAbility<Health>().ApplyDamage(100000f, true);
                 Destroy(child.animal.mapMark);
                 Destroy(child.gameObject);
             }
         }
         childs.Clear();
+        PlayerPrefs.SetInt(MissionManager.Instance.missionMode ? "mission_childsCount" : "childsCount", childsCount);
 
         Mission.Progress(TaskType.GrowAChild, 1);
 

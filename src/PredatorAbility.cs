@@ -54,6 +54,9 @@ public class PredatorAbility : PassiveAbility
                     {
                         grabAbility.CheckItem(animal.gameObject);
                     }
+                    // Handed over once: it is no longer watched.
+                    itemsToCheck.Remove(health);
+                    break;
                 }
             }
             else

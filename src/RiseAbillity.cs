@@ -146,11 +146,12 @@ public class RiseAbillity : Ability
 
             }
 
-            // Reads the animator from the stage's prefab model, even when a copy was instantiated.
-            Player.Instance.animator = riseizable[selected].model.GetComponentInChildren<Animator>();
+            // The stage's model, or the copy made of it.
+            GameObject model = riseizable[selected].changeModel && riseizable[selected].changeByInstantiating ? startModel : riseizable[selected].model;
+            Player.Instance.animator = model.GetComponentInChildren<Animator>();
             Player.Instance.GetSize();
 
-            customizeAbillity.startModel = riseizable[selected].model;
+            customizeAbillity.startModel = model;
             // The ghost stage skips customization.
             if (selected < this.riseizable.Length - 1)
             // if not ghost , beacuse when we set costumize take to much values

@@ -15,13 +15,12 @@ public class SettingsManager : MonoBehaviour {
     public float musicVolume = 1f;
 
     /// <summary>
-    /// This getter always returns null, because the found object is discarded.
+    /// Found in the scene on first access.
     /// </summary>
     public static SettingsManager Instance {
         get {
             if (instance == null) {
                 instance = FindObjectOfType<SettingsManager>();
-                instance = null;
             }
             return instance;
         }

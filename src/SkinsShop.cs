@@ -114,7 +114,7 @@ public class SkinsShop : MonoBehaviour
             }
 
 			SelectSkin(index);
-            LANRIDORFlurry.Instance.pSetEventKeyVal("Buy Item", "Skin " + skinsItems[index].name);
+            LANRIDORFlurry.Instance.pSetEventKeyVal("Buy Item", "Skin " + skins[index].name);
         }
 
         // Clears every label, then marks the selected card.

@@ -61,7 +61,7 @@ public class SleepAbility : ActiveAbility
     public override void UncheckItem(GameObject item)
     {
         if (item.CompareTag("Home"))
-            RemoveActivator(home);
+            RemoveActivator(item);
     }
 
     public void ForcedSleep()

@@ -198,6 +198,35 @@ public class AlliesTests {
     }
 
     [Fact]
+    public void FoodIsFedOnlyWhileYoungAreInReach() {
+        Level level = Launch();
+        Animal cub = Birth(level)[0].animal;
+        Go(level, 10, -25);
+        cub.transform.position = level.player.transform.position + Vector3.right;
+        Engine.Run(0.1f);
+        Feed(level, 1);
+        cub.transform.position = new Vector3(30, 0, -30);
+        Engine.Run(0.1f);
+
+        Feed(level, 1);
+        Assert.Contains(Object.FindObjectsOfType<Food>(), food => Gap(food, level.player) < 3);
+    }
+
+    [Fact]
+    public void TheMotherIsTheFemaleNotAGrownYoungOfTheGroup() {
+        Level level = ShopTests.Build(("childsCount", 1), ("Ability_GetAllysAbility_skin0_level", 1));
+        var allies = level.player.GetAbility<GetAllysAbility>().allies;
+        AllyAbility young = allies[0];
+        Recruit(level);
+        Go(level, 0, -11);
+        // With this seed a pick from the whole group takes the young.
+        Random.InitState(1);
+        Assert.True(level.Tap("MakeChild"));
+        Engine.Run(6.2f);
+        Assert.Equal(new[] { young }, allies);
+    }
+
+    [Fact]
     public void StarvingYoungAllDieAndTheMissionStartsOver() {
         Level level = Launch(1);
         ChildAbility cub = level.gamePrefabs.childBot.GetComponentInChildren<ChildAbility>(true);

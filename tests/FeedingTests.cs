@@ -105,6 +105,19 @@ public class FeedingTests {
     }
 
     [Fact]
+    public void LeavingOneOfTwoDensLeavesSleepToTheOther() {
+        Build(0, -9.5f);
+        GameObject second = Object.Instantiate(level.home, new Vector3(0, 0, -8), Quaternion.identity);
+        Engine.Run(0.1f);
+        level.home.transform.position = new Vector3(0, 0, -30);
+        Engine.Run(0.1f);
+        Assert.True(Shown("Sleep"));
+        second.transform.position = new Vector3(0, 0, 30);
+        Engine.Run(0.1f);
+        Assert.False(Shown("Sleep"));
+    }
+
+    [Fact]
     public void LowSleepinessPutsTheAnimalToSleepWhereItIs() {
         Build();
         Ab<Health>().Value = 40;
@@ -136,6 +149,22 @@ public class FeedingTests {
         Assert.Empty(attack.deactivators);
     }
 
+    [Fact]
+    public void AnotherAnimalCarriesFoodWithNoButtonToShow() {
+        Build();
+        Bot she = level.female;
+        GrabAbility grab = new GameObject("GrabAbility").AddComponent<GrabAbility>();
+        grab.transform.SetParent(she.transform);
+        grab.animal = she;
+        grab.triggerCollider = she.GetComponentInChildren<PlayerTriggerCollider>();
+        grab.mouth = she.transform;
+        level.food[0].transform.position = new Vector3(-5, 0, -3.5f);
+        Engine.Run(0.1f);
+        grab.Act();
+        Assert.Same(level.food[0], grab.foodInMouth);
+        Assert.DoesNotContain("Exception", FlightTests.Errors(() => Engine.Run(0.1f)));
+    }
+
     [Theory]
     [InlineData(3, false)]
     [InlineData(1, true)]
@@ -164,5 +193,17 @@ public class FeedingTests {
         Engine.Run(2.4f);
         Assert.True(deer == null);
         Assert.Equal("20", level.gameManager.moneyText.text);
+    }
+
+    [Fact]
+    public void FoodBroughtBesideAKilledDeerStaysTheMeal() {
+        Build(6, 5.8f);
+        level.peaceful.GetAbility<Health>().Value = 10;
+        Assert.True(level.Tap("Attack"));
+        Engine.Run(0.1f);
+        Food meat = level.food[0];
+        meat.transform.position = new Vector3(4.8f, 0, 6.5f);
+        Engine.Run(0.1f);
+        Assert.Same(meat, Ab<EatAbility>().food);
     }
 }

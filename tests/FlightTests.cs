@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
@@ -39,6 +40,19 @@ public class FlightTests {
     }
 
     static float Endurance(Level level) { return level.player.GetAbility<Endurance>().Value; }
+
+    /// <summary>What the game logs to standard error while it runs, exceptions included.</summary>
+    internal static string Errors(Action run) {
+        TextWriter error = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(log);
+        try {
+            run();
+        } finally {
+            Console.SetError(error);
+        }
+        return log.ToString();
+    }
 
     [Fact]
     public void FlyerTakesOffFliesAndLands() {
@@ -116,6 +130,17 @@ public class FlightTests {
         Axis("Vertical", 1);
         Engine.Run(0.2f);
         Assert.Equal(30, level.player.transform.position.y, 3);
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData(typeof(FlyAndMoveWallAbility))]
+    public void AFlyerWithoutEnduranceFliesAhead(Type move) {
+        Level level = Airborne(move);
+        Level.Set(move == null ? level.player.GetAbility<FlyMoveAbility1>() : level.player.GetAbility<FlyAndMoveWallAbility>(), "endurance", null);
+        level.Hold("Forward", true);
+        Assert.DoesNotContain("Exception", Errors(() => Engine.Run(0.5f)));
+        Assert.True(level.player.transform.position.z > 0.9f);
     }
 
     [Fact]
@@ -237,6 +262,23 @@ public class FlightTests {
         Assert.True(Vector3.Distance(level.player.transform.position, level.prey.transform.position) < distance / 2);
         Assert.Same(level.prey.GetComponent<Food>(), level.player.GetAbility<GrabAbility>().foodInMouth);
         Assert.False(level.Tap("Hunt"));
+    }
+
+    [Fact]
+    public void AfterAKillTheHuntTurnsToTheNextLivePrey() {
+        Level level = Airborne();
+        FlyHuntAttackAbility hunt = level.player.GetAbility<FlyHuntAttackAbility>();
+        level.prey.transform.position = new Vector3(-1, 5, 5);
+        UnityEngine.Object.Instantiate(level.prey, new Vector3(1, 5, 5), Quaternion.identity);
+        Engine.Run(0.04f);
+        Animal first = hunt.targetedFly;
+        Assert.True(level.Tap("Hunt"));
+        Engine.Run(0.4f);
+
+        Animal next = hunt.targetedFly;
+        Assert.NotSame(first, next);
+        Assert.True(level.Tap("Hunt"));
+        Assert.Equal(0, next.GetAbility<Health>().Value);
     }
 
     [Fact]

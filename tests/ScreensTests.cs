@@ -57,6 +57,7 @@ public class ScreensTests {
         Engine.Reset();
         PlayerPrefs.SetFloat("musicVolume", 0.3f);
         SettingsManager settings = Level.Build(false).settings;
+        Assert.Same(settings, SettingsManager.Instance);
         Assert.Equal(1, settings.soundSlider.value);
         Assert.Equal(0.3f, settings.musicSlider.value);
 

@@ -58,6 +58,27 @@ public class ShopTests {
         level.Tap("BuyRise");
         health.ApplyDamage(10, true);
         Assert.Equal(95, health.Value);
+
+        // An animal without stages takes the whole damage.
+        Level.Set(health, "riseAbillity", null);
+        Assert.True(health.ApplyDamage(95, true));
+    }
+
+    [Fact]
+    public void AStageMadeFromACopyDrivesTheCopy() {
+        Level level = Build(("money", 1000));
+        RiseAbillity rise = level.player.GetAbility<RiseAbillity>();
+        GameObject ghost = rise.riseizable[1].model;
+        rise.riseizable[1].changeByInstantiating = true;
+        Open(level, "Rise");
+        // As a prefab is.
+        ghost.SetActive(true);
+
+        Assert.True(level.Tap("BuyRise"));
+
+        Assert.NotSame(ghost, rise.startModel);
+        Assert.Same(rise.startModel.GetComponent<Animator>(), level.player.animator);
+        Assert.Same(rise.startModel, level.player.GetAbility<CustomizeAbillity>().startModel);
     }
 
     [Fact]
@@ -170,6 +191,11 @@ public class ShopTests {
         Open(level, "Skins");
         Open(level, "Abilities");
         Assert.False(roar.gameObject.activeSelf);
+
+        PlayerPrefs.SetInt("Ability_RoarAbility_skin0_bought", 1);
+        Open(level, "Skins");
+        Open(level, "Abilities");
+        Assert.True(roar.gameObject.activeSelf);
     }
 
     [Fact]
