@@ -76,7 +76,7 @@ public class AllyAbility : PassiveAbility
 		}
 		else
 		{
-			bool needCheckAlly = false;
+			bool allyInRange = false;
 
 			// Scans for enemies by casting a sphere straight up.
 			RaycastHit[] hits = Physics.SphereCastAll(animal.transform.position, allyDefenseRadius, Vector3.up, allyDefenseRadius, allyDefenseMask);
@@ -102,14 +102,14 @@ public class AllyAbility : PassiveAbility
 					}
 					else if (newAnimal == ally)
 					{
-						needCheckAlly = true;
+						allyInRange = true;
 					}
 				}
 			}
 
 			// Goes back to the ally only when the ally is not within the scan radius; otherwise it
 			// keeps the last target.
-			if (!needCheckAlly)
+			if (!allyInRange)
 			{
 				pathFindAbility.target = ally.transform;
 			}

@@ -110,11 +110,11 @@ public class Animal : MonoBehaviour
 		{
 			try
 			{
-				T t1 = (T)ability;
-				if (t1 != null)
+				T typedAbility = (T)ability;
+				if (typedAbility != null)
 				{
-					abilitiesDictionary.Add(typeof(T), t1);
-					return t1;
+					abilitiesDictionary.Add(typeof(T), typedAbility);
+					return typedAbility;
 				}
 			}
 			catch (System.Exception)

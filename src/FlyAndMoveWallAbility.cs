@@ -213,23 +213,23 @@ public class FlyAndMoveWallAbility : MoveAbility
     private void SideRaycasts(float direction) {
         RaycastHit raySidesHit;
         raySidesHit = new RaycastHit();
-        Ray raySides1 = new Ray(transform.position, transform.up * -1);
-        float raySides1Length = raycastLength;
+        Ray downwardRay = new Ray(transform.position, transform.up * -1);
+        float rayLength = raycastLength;
         // Starts at raycastLength and tilts the ray back from straight down to backward in 0.2
         // steps, then lengthens it by 4 times animalRadius until it reaches 1.
-        while (raySides1Length < 1 && raySidesHit.collider == null) {
-            for (float i = 1; !Physics.Raycast(raySides1, out raySidesHit, raySides1Length, raycastLandingMask) && i >= 0; i -= 0.2f) {
-                Debug.DrawRay(raySides1.origin, raySides1.direction);
-                raySides1.direction = transform.up * -i + transform.forward * (-direction) * (1 - i);
+        while (rayLength < 1 && raySidesHit.collider == null) {
+            for (float i = 1; !Physics.Raycast(downwardRay, out raySidesHit, rayLength, raycastLandingMask) && i >= 0; i -= 0.2f) {
+                Debug.DrawRay(downwardRay.origin, downwardRay.direction);
+                downwardRay.direction = transform.up * -i + transform.forward * (-direction) * (1 - i);
             }
-            raySides1Length += (animalRadius * 4);
+            rayLength += (animalRadius * 4);
         }
         if (raySidesHit.collider != null) {
             LerpRotate(raySidesHit);
         } else {
             // As a last try, a sphere of radius 10 is cast up to 100 units to find any surface at
             // all.
-            if (Physics.SphereCast(raySides1, 10, out raySidesHit, 100, raycastLandingMask)) {
+            if (Physics.SphereCast(downwardRay, 10, out raySidesHit, 100, raycastLandingMask)) {
                 LerpRotate(raySidesHit);
             }
         }
@@ -237,10 +237,10 @@ public class FlyAndMoveWallAbility : MoveAbility
     private void LerpRotate(RaycastHit raycastHit) {
         // Blends toward the surface normal at a rate that depends on frame time; at 60 fps this is
         // about 13% per frame.
-        Vector3 newRotation = Vector3.Lerp(animal.transform.up, raycastHit.normal, Time.deltaTime * 8);
+        Vector3 newUp = Vector3.Lerp(animal.transform.up, raycastHit.normal, Time.deltaTime * 8);
 
         Vector3 newForward = Vector3.Lerp(transform.forward, Vector3.Cross(transform.right, raycastHit.normal), Time.deltaTime * 12);
-        animal.transform.LookAt(animal.transform.position + newForward, newRotation);
+        animal.transform.LookAt(animal.transform.position + newForward, newUp);
         // Pulls the body toward the surface so it stays stuck to walls and ceilings.
         if (raycastHit.distance > animalRadius) {
             animal.transform.position = Vector3.Lerp(animal.transform.position, animal.transform.position - animal.transform.up * animalRadius, Time.deltaTime * 30);

@@ -104,9 +104,9 @@ public class FlyHuntAttackAbility : ActiveAbility {
                 targetedFly = null;
                 // Falls back to the first other prey still in range; targetedFly stays null when
                 // none is left.
-                foreach (Animal checkActivators in activators) {
-                    if (checkActivators != null) {
-                        targetedFly = checkActivators;
+                foreach (Animal prey in activators) {
+                    if (prey != null) {
+                        targetedFly = prey;
                         break;
                     }
                 }

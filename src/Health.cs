@@ -276,8 +276,8 @@ public class Health : StatAbility
         fadeColor.a = 1;
         while (t > Time.time && fadeColor.a > 0)
         {
-            float tt = t - .3f;
-            float progress = (Time.time - tt) / .3f;
+            float startTime = t - .3f;
+            float progress = (Time.time - startTime) / .3f;
 
             fadeColor.a = 1 - progress;
             UIController.Instance.damageFader.color = fadeColor;

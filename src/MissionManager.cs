@@ -56,11 +56,11 @@ public class MissionManager : MonoBehaviour {
         int selectMission = PlayerPrefs.GetInt("Riseizable_RiseAbillity_selected");
         for (int i = 0; i < allMission.Length; i++) {
             allMission[i].gameObject.SetActive(false);
-            Mission missions = allMission[i].gameObject.GetComponent<Mission>();
+            Mission mission = allMission[i].gameObject.GetComponent<Mission>();
             PlayerPrefs.SetInt("Mission_" + allMission[i].name + "_progress", 0);
             Debug.Log(allMission[i].name + " allMission[i].name");
-            for (int a = 0; a < missions.tasks.Count; a++) {
-                missions.tasks[a].ResetProgress();
+            for (int a = 0; a < mission.tasks.Count; a++) {
+                mission.tasks[a].ResetProgress();
             }
         }
         // The saved selection must be a valid index into allMission. A missing key selects mission

@@ -65,13 +65,13 @@ public class PoisonAttackAbility : ActiveAbility
                 {
                     continue;
                 }
-                Animal animalAbility = enemy.GetComponent<Animal>();
+                Animal otherAnimal = enemy.GetComponent<Animal>();
 
-                if (animalAbility != null)
+                if (otherAnimal != null)
                 {
-                    if (animalAbility.side != animal.side)
+                    if (otherAnimal.side != animal.side)
                     {
-                        Health health = animalAbility.GetAbility<Health>();
+                        Health health = otherAnimal.GetAbility<Health>();
                         if (health != null)
                         {
 
@@ -96,12 +96,12 @@ public class PoisonAttackAbility : ActiveAbility
 
     public override bool CheckItem(GameObject item)
     {
-        Animal animalAbility = item.GetComponent<Animal>();
-        if (animalAbility != null)
+        Animal otherAnimal = item.GetComponent<Animal>();
+        if (otherAnimal != null)
         {
-            if (animalAbility.side != animal.side)
+            if (otherAnimal.side != animal.side)
             {
-                Health health = animalAbility.GetAbility<Health>();
+                Health health = otherAnimal.GetAbility<Health>();
                 if (health != null)
                 {
                     if (health.Value > 0f)

@@ -16,8 +16,8 @@ namespace LANRIDOR {
 
         public bool isUnscaledDeltaTime;
 
-        private bool b;
-        private float dt;
+        private bool tracking;
+        private float pressTimeLeft;
 
         public bool isOn = true;
 
@@ -41,8 +41,8 @@ namespace LANRIDOR {
                 // A new press seeds previous and current with the same point, so the first delta
                 // is zero instead of the distance from the last touch.
                 if (Input.GetMouseButtonDown(0)) {
-                    dt = 1000;
-                    b = true;
+                    pressTimeLeft = 1000;
+                    tracking = true;
                     dy = 0;
                     mouseCurrX = Input.mousePosition.x;
                     mousePrevX = mouseCurrX;
@@ -57,18 +57,18 @@ namespace LANRIDOR {
                     dx = 0;
                 }
 
-                if (dt < 0) {
-                    dt = 0;
-                    b = false;
+                if (pressTimeLeft < 0) {
+                    pressTimeLeft = 0;
+                    tracking = false;
                 }
                 else {
                     if (isUnscaledDeltaTime) {
-                        dt -= Time.unscaledDeltaTime;
+                        pressTimeLeft -= Time.unscaledDeltaTime;
                     }
                     else {
-                        dt -= Time.deltaTime;
+                        pressTimeLeft -= Time.deltaTime;
                     }
-                    if (b) {
+                    if (tracking) {
                         mousePrevX = mouseCurrX;
                         mouseCurrX = Input.mousePosition.x;
                         dx = mouseCurrX - mousePrevX;
