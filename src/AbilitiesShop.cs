@@ -80,8 +80,7 @@ public class AbilitiesShop : MonoBehaviour
     /// </summary>
     string AbilityName(Ability ability, int skin)
     {
-        var s = "Ability_" + ability.GetType().FullName + "_skin" + selectedSkin;
-        return s;
+        return "Ability_" + ability.GetType().FullName + "_skin" + selectedSkin;
     }
 
     void LoadPlayerPrefs()

@@ -74,7 +74,7 @@ public class GamePrefabs : MonoBehaviour {
 
         void SpawnItem(Transform point) {
             Quaternion rotation = (randomYRotation ? QuaternionExtensions.RandomYRotation() : point.rotation);
-            GameObject itemobj = (GameObject)Instantiate(items.RandomItem(), point.position, rotation);
+            GameObject itemobj = Instantiate(items.RandomItem(), point.position, rotation);
             itemobj.transform.parent = container;
             // An empty tag leaves the prefab's own tag in place.
             if (!string.Equals(tag, string.Empty)) {

@@ -58,7 +58,7 @@ public class GetAllysAbility : ActiveAbility {
 			// Example: alliesCount 5 and childsCount 2 spawns 3 random allies; if children
 			// outnumber allies, none are spawned.
 			for (int i = childsCount; i < alliesCount; i++) {
-                GameObject clone = (GameObject)Instantiate(GamePrefabs.Instance.allys.RandomItem(), animal.transform.position, animal.transform.rotation);
+                GameObject clone = Instantiate(GamePrefabs.Instance.allys.RandomItem(), animal.transform.position, animal.transform.rotation);
                 Animal allyAnimal = clone.GetComponent<Animal>();
                 AllyAbility allyAbility = allyAnimal.GetAbility<AllyAbility>();
                 // ForceStart is called before SetAlly, since the freshly created clone has not run

@@ -79,7 +79,7 @@ public class Mission : MonoBehaviour {
                 point = GamePointsManager.Instance.bossSpawns.RandomItem();
             }
             points.Add(point);
-            GameObject boss = GameObject.Instantiate(GamePrefabs.Instance.bosses.RandomItem(), point.position, Quaternion.identity) as GameObject;
+            GameObject.Instantiate(GamePrefabs.Instance.bosses.RandomItem(), point.position, Quaternion.identity);
         }
     }
 

@@ -64,7 +64,7 @@ public class SkinsShop : MonoBehaviour
             {
                 var c = customize.customizable[i];
                 // Clones keep the template's parent and scale.
-                skinsItems[i] = (SkinShopItem)Instantiate(templateSkin);
+                skinsItems[i] = Instantiate(templateSkin);
                 skinsItems[i].transform.SetParent(parent, false);
                 skinsItems[i].transform.localScale = templateSkin.transform.localScale;
                 skinsItems[i].skin = skins[i];

@@ -186,7 +186,7 @@ public static class Engine
         if (go.destroyed) return;
         go.SetActive(false);
         var list = new List<Transform>();
-        foreach (Component c in go.GetComponentsInChildren<Transform>(true)) list.Add((Transform)c);
+        foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) list.Add(t);
         foreach (Transform t in list)
             foreach (Component c in t.gameObject.components.ToArray())
                 if (c.awoken) Send(c, "OnDestroy");
