@@ -238,7 +238,7 @@ public class MakeChildAbility : ActiveAbility
 
 
 
-        UIController.Instance.FadeTo(new Color(0f, 0f, 0f, 0f), 1f);
+        UIController.Instance.FadeTo(Color.clear, 1f);
 
 
         int childCount = childsPerBirth;

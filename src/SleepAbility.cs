@@ -89,7 +89,7 @@ public class SleepAbility : ActiveAbility
             }
         }
 
-        UIController.Instance.FadeTo(new Color(0, 0, 0, 1), 1);
+        UIController.Instance.FadeTo(Color.black, 1);
 
         yield return new WaitForSeconds(1.5f); // waiting for fade in
 
@@ -113,7 +113,7 @@ public class SleepAbility : ActiveAbility
 
         Time.timeScale = 1; // Unpause after sleep progress bar gamification
 
-        UIController.Instance.FadeTo(new Color(0, 0, 0, 0), 1);
+        UIController.Instance.FadeTo(Color.clear, 1);
 
         sleepiness.Regen(sleepinnessRegen);
         // Health is restored to full whatever caused the sleep.
