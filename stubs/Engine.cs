@@ -185,8 +185,7 @@ public static class Engine
     static void DestroyNow(GameObject go) {
         if (go.destroyed) return;
         go.SetActive(false);
-        var list = new List<Transform>();
-        foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) list.Add(t);
+        var list = go.GetComponentsInChildren<Transform>(true);
         foreach (Transform t in list)
             foreach (Component c in t.gameObject.components.ToArray())
                 if (c.awoken) Send(c, "OnDestroy");
