@@ -85,7 +85,7 @@ public class GrabAbility : ActiveAbility {
             // After dropping, picks the first object in range that CheckItem accepts as the next
             // target.
             foreach (var item in triggerCollider.collidedObjects) {
-                if (CheckItem(item)) {
+                if (item != null && CheckItem(item)) {
                     break;
                 }
             }
@@ -166,7 +166,7 @@ public class GrabAbility : ActiveAbility {
             }
             food = null;
             foreach (var collidedObject in triggerCollider.collidedObjects) {
-                if (CheckItem(collidedObject)) {
+                if (collidedObject != null && CheckItem(collidedObject)) {
                     break;
                 }
             }

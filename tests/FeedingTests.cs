@@ -150,6 +150,24 @@ public class FeedingTests {
     }
 
     [Fact]
+    public void AFoodEatenInReachIsSkippedWhenTheGrabTargetLeaves() {
+        Build(0, 2);
+        Food target = level.food[1], other = level.food[3];
+        Assert.True(level.Tap("Eat"));
+        Engine.Run(2.4f);
+        Assert.True(level.food[0] == null);
+        level.ghost.transform.position = new Vector3(0, 0, -8);
+        target.transform.position = new Vector3(-1, 0.5f, 4);
+        Engine.Run(0.1f);
+        other.transform.position = new Vector3(1, 0.5f, 4);
+        Engine.Run(0.1f);
+        target.transform.position = new Vector3(-40, 0.5f, 4);
+        Assert.DoesNotContain("Exception", FlightTests.Errors(() => Engine.Run(0.1f)));
+        Assert.True(level.Tap("Grab"));
+        Assert.Same(other, Ab<GrabAbility>().foodInMouth);
+    }
+
+    [Fact]
     public void AnotherAnimalCarriesFoodWithNoButtonToShow() {
         Build();
         Bot she = level.female;
